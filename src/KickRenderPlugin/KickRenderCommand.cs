@@ -105,13 +105,16 @@ namespace KickRenderPlugin
                     // Bitmap.Save with no format argument writes PNG, which matches the ".png"
                     // extension built in RunCommand.
                     bitmap.Save(filePath); // Save the bitmap to the file path
-                    bitmap.Dispose();
 
                     return true;
                 }
                 catch (Exception ex)
                 {
                     RhinoApp.WriteLine("Error saving the view: " + ex.Message);
+                }
+                finally
+                {
+                    bitmap.Dispose();
                 }
             }
             else
