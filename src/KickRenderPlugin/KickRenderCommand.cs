@@ -156,9 +156,9 @@ namespace KickRenderPlugin
         private void BringProcessWindowToFront(System.Diagnostics.Process process)
         {
             // Process.Start returns null when the shell hands the request to an already running
-            // instance, and the handle is zero if no window exists yet; in either case nothing is
-            // raised.
-            if (process == null || process.MainWindowHandle == IntPtr.Zero)
+            // instance, and on Windows the handle is zero if no window exists yet; in either case
+            // nothing is raised. Other platforms give no window handle, so macOS raises by name.
+            if (process == null || (RuntimeInformation.IsOSPlatform(OSPlatform.Windows) && process.MainWindowHandle == IntPtr.Zero))
                 return;
 
             // Windows: Bring window to front using SetForegroundWindow
