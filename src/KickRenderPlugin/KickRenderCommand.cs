@@ -142,8 +142,11 @@ namespace KickRenderPlugin
                 // RunCommand returns without blocking.
                 Task.Delay(1000).ContinueWith(_ =>
                 {
-                    // Bring the process's window to the front
-                    BringProcessWindowToFront(process);
+                    // Bring the process's window to the front, then release its handle
+                    using (process)
+                    {
+                        BringProcessWindowToFront(process);
+                    }
                 });
             }
             catch (Exception ex)
@@ -184,7 +187,7 @@ namespace KickRenderPlugin
                         CreateNoWindow = true,
                         UseShellExecute = false
                     };
-                    System.Diagnostics.Process.Start(startInfo);
+                    System.Diagnostics.Process.Start(startInfo)?.Dispose();
                 }
                 catch (Exception ex)
                 {

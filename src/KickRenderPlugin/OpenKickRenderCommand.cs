@@ -110,7 +110,7 @@ namespace KickRenderPlugin
                     FileName = processPath,
                     UseShellExecute = true
                 };
-                Process.Start(processStartInfo);
+                Process.Start(processStartInfo)?.Dispose();
             }
             catch (Exception ex)
             {
