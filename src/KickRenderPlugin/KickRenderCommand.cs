@@ -44,11 +44,11 @@ namespace KickRenderPlugin
             }
 
             // Define the file path for saving the image
-            string filePath = string.Format("Render_{0:yyyyMMddHHmmss}.png", DateTime.Now);
+            string fileName = string.Format("Render_{0:yyyyMMddHHmmss}.png", DateTime.Now);
             // The timestamp has one-second resolution, so two runs in the same second produce the
             // same name; the folder is emptied first, so no clash remains.
             string folderPath = GetFolderPath();
-            string fullFilePath = Path.Combine(folderPath, filePath);
+            string fullFilePath = Path.Combine(folderPath, fileName);
 
             // Delete all files in the folder
             DeleteAllFilesInFolder(folderPath);
